@@ -1,0 +1,17 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Ink;
+using System.Windows.Media.Animation;
+using Microsoft.Phone.Controls;
+using DalvoNo.Mobile.WP7.FollwIt.Model;
+
+namespace DalvoNo.Mobile.WP7.FollwIt.View
+{
+    public partial class TVShowSummaryPage : Microsoft.Phone.Controls.PhoneApplicationPage
+    {
+        public TVShowSummaryPage()
+        {
+            InitializeComponent();
+        }
+    }
+}
