@@ -11,7 +11,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Navigation;
 using WP7Contrib.Services.Navigation;
 using WP7Contrib.Services.Settings;
 using WP7Contrib.Services.Storage;

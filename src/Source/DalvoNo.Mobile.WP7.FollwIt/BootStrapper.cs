@@ -7,7 +7,6 @@ using Funq;
 using GalaSoft.MvvmLight.Messaging;
 using WP7Contrib.Common;
 using WP7Contrib.Messaging;
-using WP7Contrib.Services.Messages;
 using WP7Contrib.Services.Navigation;
 using WP7Contrib.Services.Settings;
 using WP7Contrib.Services.Storage;

@@ -9,7 +9,7 @@ namespace DalvoNo.Mobile.WP7.FollwIt.Model
     public class FollwItApi
     {
         private readonly string _apiKey = "YOUR_API_KEY";
-        private readonly string _baseRestURI = "https://follw.it/api/3/{0}/{1}";
+        private readonly string _baseRestURI = (Environment.GetEnvironmentVariable("FOLLWIT_API_BASE") ?? "https://follw.it/api/3") + "/{0}/{1}";
 
         private string _userName = String.Empty;
         private string _password = String.Empty;
