@@ -1,6 +1,7 @@
 // The example plays the phone's part: it makes the App, raises Launching, navigates to the manifest's default page,
 // makes the page's view model as its DataContext binding does, runs the UI dispatcher until it is idle, and prints
-// what the main page shows. Given a user name and password, it first fills in the settings page and taps Save.
+// what the main page shows. Given a user name and password, it then fills in the settings page and taps Save, as a
+// user would, before it prints.
 //
 //   FOLLWIT_API_BASE=http://127.0.0.1:5080/api/3 dotnet run --project examples/FollwItPhone -- alice secret
 using System;
@@ -27,6 +28,7 @@ namespace FollwItPhone
             ViewModelLocator locator = (ViewModelLocator)app.Resources["Locator"];
             MainViewModel main = locator.Main;
             main.ViewLoadedCommand.Execute(null);
+            Deployment.Current.Dispatcher.RunUntilIdle();
 
             if (args.Length == 2)
             {
@@ -35,9 +37,8 @@ namespace FollwItPhone
                 settings.UserName = args[0];
                 settings.Password = args[1];
                 settings.SaveCommand.Execute(null);
+                Deployment.Current.Dispatcher.RunUntilIdle();
             }
-
-            Deployment.Current.Dispatcher.RunUntilIdle();
 
             Console.WriteLine(main.ApplicationTitle);
             Console.WriteLine(main.MoviePageName);

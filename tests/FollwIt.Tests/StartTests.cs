@@ -48,25 +48,27 @@ namespace FollwIt.Tests
         }
 
         [Fact]
-        public void SignInOnTheSettingsPageLoadsTheMainPageAndAWrongPasswordShowsFollwItsMessage()
+        public void SignInOnTheSettingsPageLoadsTheNewUsersMainPageAndAWrongPasswordShowsFollwItsMessage()
         {
-            ViewModelLocator locator = Phone.Launch(null, null);
+            ViewModelLocator locator = Phone.Launch("carol", "carolpass");
             MainViewModel main = locator.Main;
             main.SelectedMenu = main.MenuCollection.Single(menu => menu.Name == "settings");
             SettingsViewModel settings = locator.Settings;
+            Assert.Equal("carolpass", settings.Password);
             settings.UserName = "alice";
             settings.Password = "wrong";
 
             string shown = Phone.Run(() => settings.SaveCommand.Execute(null));
 
             Assert.Contains("Invalid username or password", shown);
-            Assert.Null(main.MovieCollection);
+            Assert.Equal(new[] { "The Matrix", "Alien" }, main.MovieCollection.Select(movie => movie.Title));
             Assert.Equal(ViewModelLocator.SettingsPageUri, Phone.CurrentPage);
 
             settings.Password = "secret";
             Phone.Run(() => settings.SaveCommand.Execute(null));
 
             Assert.Equal(ViewModelLocator.MainPageUri, Phone.CurrentPage);
+            Assert.Equal("FOLLW.IT ALICE", main.ApplicationTitle);
             Assert.Equal(9, main.MovieCollection.Count);
             Assert.Equal(2, main.StreamCollection.Count);
         }

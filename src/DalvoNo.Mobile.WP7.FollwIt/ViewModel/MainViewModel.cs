@@ -707,6 +707,11 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
                     }
                 });
 
+            this.MessengerInstance.Register<ProfileSavedMessage>(this, (profile) =>
+                {
+                    this.UserName = profile.UserName;
+                });
+
             MenuCollection.Add(new MenuElement()
                 {
                     Name = "settings"

@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using DalvoNo.Mobile.WP7.FollwIt.Messages;
 using DalvoNo.Mobile.WP7.FollwIt.Model;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -83,6 +84,7 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
             FollwItApi.GetInstance().Password = this.Password;
             this.SettingsService.AddOrUpdate("Follwit.UserName", this.UserName);
             this.SettingsService.AddOrUpdate("Follwit.Password", this.Password);
+            this.MessengerInstance.Send(new ProfileSavedMessage(this.UserName));
 
             FollwItApi.GetInstance().AuthenticateCompleted += this.FollwItApi_AuthenticateCompleted;
             FollwItApi.GetInstance().AuthenticateAsync();
