@@ -17,7 +17,7 @@ namespace GalaSoft.MvvmLight
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        protected IMessenger MessengerInstance { get; set; }
+        protected IMessenger MessengerInstance { get; private set; }
 
         protected void RaisePropertyChanged(string propertyName)
         {

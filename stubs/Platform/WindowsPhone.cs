@@ -18,15 +18,12 @@ namespace System.Windows
 
     public enum MessageBoxButton
     {
-        OK,
-        OKCancel
+        OK
     }
 
     public enum MessageBoxResult
     {
-        None,
-        OK,
-        Cancel
+        OK
     }
 
     /// <summary>
