@@ -189,6 +189,16 @@ namespace FollwIt.Tests
         [Fact]
         public void AfterTombstoningTheMainPagesUserAndTheCollectionPagesFriendComeBack()
         {
+            Phone.Launch(null, null);
+            Phone.Run(() => PhoneApplicationService.Current.RaiseDeactivated());
+            ViewModelLocator empty = (ViewModelLocator)new DalvoNo.Mobile.WP7.FollwIt.App().Resources["Locator"];
+            string shown = Phone.Run(() =>
+            {
+                PhoneApplicationService.Current.RaiseActivated();
+                Assert.Equal(string.Empty, empty.Main.UserName);
+            });
+            Assert.Equal(string.Empty, shown);
+
             ViewModelLocator locator = Phone.Launch("alice", "secret");
             locator.Main.SelectedStreamItem = locator.Main.StreamCollection.Single(item => item.Friend.UserName == "bob");
             Phone.Run(() => Assert.Equal("bob", locator.Collection.SelectedFriend));
@@ -196,11 +206,13 @@ namespace FollwIt.Tests
 
             ViewModelLocator activated = (ViewModelLocator)new DalvoNo.Mobile.WP7.FollwIt.App().Resources["Locator"];
             Phone.Run(() => PhoneApplicationService.Current.RaiseActivated());
+            CollectionViewModel collection = null;
+            Phone.Run(() => collection = activated.Collection);
 
             Assert.Equal("alice", activated.Main.UserName);
             Assert.Equal("FOLLW.IT ALICE", activated.Main.ApplicationTitle);
-            Assert.Equal("bob", activated.Collection.SelectedFriend);
-            Assert.Equal("Alien", activated.Collection.MovieCollection[0].Title);
+            Assert.Equal("bob", collection.SelectedFriend);
+            Assert.Equal("Alien", collection.MovieCollection[0].Title);
         }
 
         [Fact]

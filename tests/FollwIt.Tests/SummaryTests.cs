@@ -51,7 +51,7 @@ namespace FollwIt.Tests
             Phone.Run(() => movie.ToggleSeenCommand.Execute(null));
             Assert.True(movie.IsSeen);
             UserProfileViewModel profile = locator.UserProfile;
-            Phone.Run(null);
+            Phone.Run(() => profile.ViewLoadedCommand.Execute(null));
             Assert.Equal("Cars", profile.LastWatched.WatchedMovie.Title);
 
             Phone.Run(() => movie.ToggleSeenCommand.Execute(null));
@@ -79,16 +79,29 @@ namespace FollwIt.Tests
         public void TheProfileButtonShowsTheUsersFriendsAndWhatTheyWatchedLast()
         {
             ViewModelLocator locator = Phone.Launch("alice", "secret");
+            MainViewModel main = locator.Main;
 
-            locator.Main.UserProfileCommand.Execute(null);
+            main.UserProfileCommand.Execute(null);
             Assert.Equal(ViewModelLocator.UserProfilePageUri, Phone.CurrentPage);
             UserProfileViewModel profile = locator.UserProfile;
-            Phone.Run(null);
+            Phone.Run(() => profile.ViewLoadedCommand.Execute(null));
 
             Assert.Equal("alice", profile.UserName);
             Assert.Equal(new[] { "bob", "carol" }, profile.Friends.Select(friend => friend.UserName));
             Assert.Equal("Heat", profile.LastWatched.WatchedMovie.Title);
             Assert.Equal("The Wire", profile.LastWatched.WatchedTVShow.Series_name);
+
+            main.SelectedMenu = main.MenuCollection.Single(menu => menu.Name == "settings");
+            locator.Settings.UserName = "bob";
+            locator.Settings.Password = "bobpass";
+            Phone.Run(() => locator.Settings.SaveCommand.Execute(null));
+            main.UserProfileCommand.Execute(null);
+            Phone.Run(() => locator.UserProfile.ViewLoadedCommand.Execute(null));
+
+            Assert.Equal("bob", profile.UserName);
+            Assert.Equal(new[] { "alice", "carol" }, profile.Friends.Select(friend => friend.UserName));
+            Assert.Equal("Jaws", profile.LastWatched.WatchedMovie.Title);
+            Assert.Equal("Fringe", profile.LastWatched.WatchedTVShow.Series_name);
         }
     }
 }

@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using AgFx;
 using DalvoNo.Mobile.WP7.FollwIt.Framework;
 using DalvoNo.Mobile.WP7.FollwIt.Model;
+using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using WP7Contrib.Services.Navigation;
 using WP7Contrib.Services.Settings;
@@ -14,7 +15,18 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
     /// </summary>
     public class UserProfileViewModel : ViewModelBaseWp7
     {
+        #region Commands
+
+        public RelayCommand ViewLoadedCommand { get; private set; }
+
+        #endregion
+
         #region Properties
+
+        /// <summary>
+        /// The <see cref="UserName" /> property's name.
+        /// </summary>
+        public const string UserNamePropertyName = "UserName";
 
         public string UserName
         {
@@ -71,6 +83,20 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
         public UserProfileViewModel(INavigationService navigationService, IStorageService storageService, IStoreSettings settingsService, IMessenger messenger)
             : base(navigationService, storageService, settingsService, messenger)
         {
+            this.ViewLoadedCommand = new RelayCommand(this.Load);
+        }
+
+        #endregion
+
+        #region Methods
+
+        /// <summary>
+        /// Loads the profile of the user signed in when the page is loaded.
+        /// </summary>
+        private void Load()
+        {
+            this.RaisePropertyChanged(UserNamePropertyName);
+
             DataManager.Current.Load<agfxFriendsViewModel>(this.UserName,
                 vm =>
                 {

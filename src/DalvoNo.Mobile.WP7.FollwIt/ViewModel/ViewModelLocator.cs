@@ -16,45 +16,61 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
         public static readonly Uri TVShowSummaryPageUri = new Uri("/View/TVShowSummaryPage.xaml", UriKind.Relative);
 
         private readonly BootStrapper _bootStrapper = new BootStrapper();
+        private readonly List<ViewModelBaseWp7> _viewModels = new List<ViewModelBaseWp7>();
+        private bool _isActivated;
 
         public MainViewModel Main
         {
-            get { return _bootStrapper.Container.Resolve<MainViewModel>(); }
+            get { return this.Made(_bootStrapper.Container.Resolve<MainViewModel>()); }
         }
 
         public CollectionViewModel Collection
         {
-            get { return _bootStrapper.Container.Resolve<CollectionViewModel>(); }
+            get { return this.Made(_bootStrapper.Container.Resolve<CollectionViewModel>()); }
         }
 
         public SettingsViewModel Settings
         {
-            get { return _bootStrapper.Container.Resolve<SettingsViewModel>(); }
+            get { return this.Made(_bootStrapper.Container.Resolve<SettingsViewModel>()); }
         }
 
         public UserProfileViewModel UserProfile
         {
-            get { return _bootStrapper.Container.Resolve<UserProfileViewModel>(); }
+            get { return this.Made(_bootStrapper.Container.Resolve<UserProfileViewModel>()); }
         }
 
         public MovieSummaryViewModel MovieSummary
         {
-            get { return _bootStrapper.Container.Resolve<MovieSummaryViewModel>(); }
+            get { return this.Made(_bootStrapper.Container.Resolve<MovieSummaryViewModel>()); }
         }
 
         public TVShowSummaryViewModel TVShowSummary
         {
-            get { return _bootStrapper.Container.Resolve<TVShowSummaryViewModel>(); }
+            get { return this.Made(_bootStrapper.Container.Resolve<TVShowSummaryViewModel>()); }
         }
 
-        private IEnumerable<ViewModelBaseWp7> ViewModels
+        /// <summary>
+        /// Keeps the view models that the pages made, and hands the state saved when the app was tombstoned to those
+        /// made after it was activated.
+        /// </summary>
+        private T Made<T>(T viewModel) where T : ViewModelBaseWp7
         {
-            get { return new ViewModelBaseWp7[] { Main, Collection, Settings, UserProfile, MovieSummary, TVShowSummary }; }
+            if (!_viewModels.Contains(viewModel))
+            {
+                _viewModels.Add(viewModel);
+                if (_isActivated)
+                {
+                    viewModel.Activate();
+                }
+            }
+
+            return viewModel;
         }
 
         public void Activate()
         {
-            foreach (ViewModelBaseWp7 viewModel in ViewModels)
+            _isActivated = true;
+            foreach (ViewModelBaseWp7 viewModel in _viewModels)
             {
                 viewModel.Activate();
             }
@@ -62,7 +78,7 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
 
         public void Deactivate()
         {
-            foreach (ViewModelBaseWp7 viewModel in ViewModels)
+            foreach (ViewModelBaseWp7 viewModel in _viewModels)
             {
                 viewModel.Deactivate();
             }
