@@ -294,6 +294,8 @@ namespace Microsoft.Phone.Shell
 
         public void RaiseLaunching()
         {
+            // A launched app starts with no transient state.
+            s_state.Clear();
             if (Launching != null)
             {
                 Launching(this, new LaunchingEventArgs());

@@ -186,6 +186,23 @@ namespace FollwIt.Tests
             Assert.Equal(ViewModelLocator.UserProfilePageUri, Phone.CurrentPage);
         }
 
+        private static ViewModelLocator LeaveAndComeBack()
+        {
+            Phone.Run(() => PhoneApplicationService.Current.RaiseDeactivated());
+            ViewModelLocator locator = (ViewModelLocator)new DalvoNo.Mobile.WP7.FollwIt.App().Resources["Locator"];
+            Phone.Run(() => PhoneApplicationService.Current.RaiseActivated());
+            Phone.Run(() => locator.Main.ViewLoadedCommand.Execute(null));
+            return locator;
+        }
+
+        private static CollectionViewModel OpenCollection(ViewModelLocator locator, string friend)
+        {
+            locator.Main.SelectedStreamItem = locator.Main.StreamCollection.Single(item => item.Friend.UserName == friend);
+            CollectionViewModel collection = null;
+            Phone.Run(() => collection = locator.Collection);
+            return collection;
+        }
+
         [Fact]
         public void AfterTombstoningTheMainPagesUserAndTheCollectionPagesFriendComeBack()
         {
@@ -200,12 +217,9 @@ namespace FollwIt.Tests
             Assert.Equal(string.Empty, shown);
 
             ViewModelLocator locator = Phone.Launch("alice", "secret");
-            locator.Main.SelectedStreamItem = locator.Main.StreamCollection.Single(item => item.Friend.UserName == "bob");
-            Phone.Run(() => Assert.Equal("bob", locator.Collection.SelectedFriend));
-            Phone.Run(() => PhoneApplicationService.Current.RaiseDeactivated());
+            Assert.Equal("bob", OpenCollection(locator, "bob").SelectedFriend);
 
-            ViewModelLocator activated = (ViewModelLocator)new DalvoNo.Mobile.WP7.FollwIt.App().Resources["Locator"];
-            Phone.Run(() => PhoneApplicationService.Current.RaiseActivated());
+            ViewModelLocator activated = LeaveAndComeBack();
             CollectionViewModel collection = null;
             Phone.Run(() => collection = activated.Collection);
 
@@ -213,6 +227,15 @@ namespace FollwIt.Tests
             Assert.Equal("FOLLW.IT ALICE", activated.Main.ApplicationTitle);
             Assert.Equal("bob", collection.SelectedFriend);
             Assert.Equal("Alien", collection.MovieCollection[0].Title);
+
+            collection = OpenCollection(LeaveAndComeBack(), "carol");
+            Assert.Equal("FOLLW.IT CAROL", collection.ApplicationTitle);
+            Assert.Equal(new[] { "The Matrix", "Alien" }, collection.MovieCollection.Select(movie => movie.Title));
+
+            Phone.Launch("alice", "secret");
+            collection = OpenCollection(LeaveAndComeBack(), "carol");
+            Assert.Equal("FOLLW.IT CAROL", collection.ApplicationTitle);
+            Assert.Equal(new[] { "The Matrix", "Alien" }, collection.MovieCollection.Select(movie => movie.Title));
         }
 
         [Fact]

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using WP7Contrib.Services.Storage;
 
 namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
 {
@@ -15,9 +18,10 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
         public static readonly Uri MovieSummaryPageUri = new Uri("/View/MovieSummaryPage.xaml", UriKind.Relative);
         public static readonly Uri TVShowSummaryPageUri = new Uri("/View/TVShowSummaryPage.xaml", UriKind.Relative);
 
+        private const string ViewModelsKey = "ViewModels";
+
         private readonly BootStrapper _bootStrapper = new BootStrapper();
         private readonly List<ViewModelBaseWp7> _viewModels = new List<ViewModelBaseWp7>();
-        private bool _isActivated;
 
         public MainViewModel Main
         {
@@ -49,30 +53,33 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
             get { return this.Made(_bootStrapper.Container.Resolve<TVShowSummaryViewModel>()); }
         }
 
+        private IStorage Storage
+        {
+            get { return _bootStrapper.Container.Resolve<IStorageService>().OpenTransient(this.GetType().Name); }
+        }
+
         /// <summary>
-        /// Keeps the view models that the pages made, and hands the state saved when the app was tombstoned to those
-        /// made after it was activated.
+        /// Keeps the view models that the pages made, so that only those are tombstoned.
         /// </summary>
         private T Made<T>(T viewModel) where T : ViewModelBaseWp7
         {
             if (!_viewModels.Contains(viewModel))
             {
                 _viewModels.Add(viewModel);
-                if (_isActivated)
-                {
-                    viewModel.Activate();
-                }
             }
 
             return viewModel;
         }
 
+        /// <summary>
+        /// Makes the view models that were tombstoned again, before any page asks for them, and hands each its saved state.
+        /// </summary>
         public void Activate()
         {
-            _isActivated = true;
-            foreach (ViewModelBaseWp7 viewModel in _viewModels)
+            foreach (string name in this.Storage.Read<string[]>(ViewModelsKey) ?? new string[0])
             {
-                viewModel.Activate();
+                PropertyInfo property = this.GetType().GetProperties().Single(p => p.PropertyType.Name == name);
+                ((ViewModelBaseWp7)property.GetValue(this, null)).Activate();
             }
         }
 
@@ -82,6 +89,8 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
             {
                 viewModel.Deactivate();
             }
+
+            this.Storage.Write(ViewModelsKey, _viewModels.Select(viewModel => viewModel.GetType().Name).ToArray());
         }
     }
 }
