@@ -48,6 +48,13 @@ namespace FollwIt.Tests
             Assert.Equal("posters/show-3.jpg", show.TVShowDetail.Cover);
             Assert.Equal("Heat", movie.MovieSummary.Original_title);
             Assert.Equal(170, movie.MovieSummary.Runtime);
+
+            movies.Movies = movies.Movies;
+            shows.TVShows = shows.TVShows;
+            friends.Friends = friends.Friends;
+            Assert.Equal(12, movies.Movies.Count);
+            Assert.Equal(11, shows.TVShows.Count);
+            Assert.Equal(2, friends.Friends.Count);
         }
 
         [Fact]

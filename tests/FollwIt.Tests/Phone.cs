@@ -21,7 +21,7 @@ namespace FollwIt.Tests
     /// </summary>
     public sealed class FollwItServerFixture : IDisposable
     {
-        private readonly WebApplication _server;
+        private WebApplication _server;
 
         public FollwItServerFixture()
         {
@@ -33,6 +33,24 @@ namespace FollwIt.Tests
         }
 
         public string ApiBase { get; private set; }
+
+        /// <summary>
+        /// Does what the user does while follw.it can't be reached, as with no network; then starts it again.
+        /// </summary>
+        public void Offline(Action userAction)
+        {
+            string url = _server.Urls.First();
+            _server.StopAsync().GetAwaiter().GetResult();
+            try
+            {
+                userAction();
+            }
+            finally
+            {
+                _server = FollwItService.Create(url, Path.Combine(AppContext.BaseDirectory, "follwit-data.json"));
+                _server.StartAsync().GetAwaiter().GetResult();
+            }
+        }
 
         public void Dispose()
         {

@@ -65,6 +65,11 @@ namespace FollwIt.Tests
             Assert.Equal(ViewModelLocator.SettingsPageUri, Phone.CurrentPage);
 
             settings.Password = "secret";
+            _server.Offline(() => shown = Phone.Run(() => settings.SaveCommand.Execute(null)));
+
+            Assert.Contains("[MessageBox] follw.it: ", shown);
+            Assert.Equal(ViewModelLocator.SettingsPageUri, Phone.CurrentPage);
+
             Phone.Run(() => settings.SaveCommand.Execute(null));
 
             Assert.Equal(ViewModelLocator.MainPageUri, Phone.CurrentPage);

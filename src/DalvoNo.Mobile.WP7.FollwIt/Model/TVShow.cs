@@ -5,7 +5,7 @@ using Newtonsoft.Json;
 
 namespace DalvoNo.Mobile.WP7.FollwIt.Model
 {
-    public class TVShow : ICoverItem
+    public class TVShowItem : ICoverItem
     {
         public int ShowID
         {

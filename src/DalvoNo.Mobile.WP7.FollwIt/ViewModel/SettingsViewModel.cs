@@ -94,7 +94,14 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
         {
             FollwItApi.GetInstance().AuthenticateCompleted -= this.FollwItApi_AuthenticateCompleted;
 
-            FollwitAPIResponse response = JsonConvert.DeserializeObject<FollwitAPIResponse>(((DownloadStringCompletedEventArgs)e).Result);
+            DownloadStringCompletedEventArgs args = (DownloadStringCompletedEventArgs)e;
+            if (args.Error != null)
+            {
+                MessageBox.Show(args.Error.Message, "follw.it", MessageBoxButton.OK);
+                return;
+            }
+
+            FollwitAPIResponse response = JsonConvert.DeserializeObject<FollwitAPIResponse>(args.Result);
             if (response.Response == "success")
             {
                 this.MessengerInstance.Send(new NotificationMessage("AuthenticateComplete"));

@@ -50,9 +50,9 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
             {
                 if (!Object.ReferenceEquals(_friends, null))
                 {
-                    _friends.Clear();
                     if (_friends != value)
                     {
+                        _friends.Clear();
                         foreach (Friend element in value)
                         {
                             _friends.Add(element);

@@ -37,10 +37,10 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
             {
                 if (!Object.ReferenceEquals(_movies, null))
                 {
-                    _movies.Clear();
 
                     if (!Object.ReferenceEquals(_movies, value))
                     {
+                        _movies.Clear();
                         foreach (var item in value)
                         {
                             _movies.Add(item);

@@ -124,9 +124,8 @@ namespace DalvoNo.Mobile.WP7.FollwIt.Model
 
             client.DownloadStringCompleted += (object sender, DownloadStringCompletedEventArgs e) =>
             {
-                if (e.Error == null)
-                    if (AuthenticateCompleted != null)
-                        AuthenticateCompleted(this, e);
+                if (AuthenticateCompleted != null)
+                    AuthenticateCompleted(this, e);
             };
             
             client.DownloadStringAsync(new Uri(GetActionRestURI(RestAction.PostAuthenticate), UriKind.Absolute));

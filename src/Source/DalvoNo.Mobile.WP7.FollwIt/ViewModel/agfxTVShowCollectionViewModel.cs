@@ -37,10 +37,10 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel {
             {
                 if (!Object.ReferenceEquals(_tvShows ,null))
                 {
-					_tvShows.Clear();
         	
 					if (!Object.ReferenceEquals(_tvShows ,value))
 					{
+						_tvShows.Clear();
 						foreach(var item in value)
 						{
 							_tvShows.Add(item);
