@@ -25,8 +25,7 @@ namespace FollwIt.Tests
 
         public FollwItServerFixture()
         {
-            _server = FollwItService.Create("http://127.0.0.1:0", Path.Combine(AppContext.BaseDirectory, "follwit-data.json"));
-            _server.StartAsync().GetAwaiter().GetResult();
+            Start("http://127.0.0.1:0");
             ApiBase = _server.Urls.First() + "/api/3/key/";
             Environment.SetEnvironmentVariable("FOLLWIT_API_BASE", _server.Urls.First() + "/api/3");
             IsolatedStorageFile.GetUserStoreForApplication().Remove();
@@ -47,9 +46,14 @@ namespace FollwIt.Tests
             }
             finally
             {
-                _server = FollwItService.Create(url, Path.Combine(AppContext.BaseDirectory, "follwit-data.json"));
-                _server.StartAsync().GetAwaiter().GetResult();
+                Start(url);
             }
+        }
+
+        private void Start(string url)
+        {
+            _server = FollwItService.Create(url, Path.Combine(AppContext.BaseDirectory, "follwit-data.json"));
+            _server.StartAsync().GetAwaiter().GetResult();
         }
 
         public void Dispose()
