@@ -247,12 +247,12 @@ namespace DalvoNo.Mobile.WP7.FollwIt.ViewModel
                 Load(true, PageMode.First);
             });
 
-            PropertyChanged += new PropertyChangedEventHandler(MainViewModel_PropertyChanged);
+            PropertyChanged += new PropertyChangedEventHandler(CollectionViewModel_PropertyChanged);
 
             Load(true, PageMode.First);
         }
 
-        private void MainViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void CollectionViewModel_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             if (e.PropertyName == IsMovieCollectionLoadedPropertyName || e.PropertyName == IsTVShowCollectionLoadedPropertyName)
             {
