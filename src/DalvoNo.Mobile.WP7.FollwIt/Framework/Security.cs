@@ -11,7 +11,7 @@ namespace DalvoNo.Mobile.WP7.FollwIt.Framework
         private static string _credUser = "FollwItCred1.dat";
         private static string _credPassw = "FollwItCred2.dat";
 
-        private static void SaveToFile(byte[] encryptedPasswordData, string fileName)
+        private static void SaveToFile(byte[] encryptedData, string fileName)
         {
             IsolatedStorageFile isoStore = IsolatedStorageFile.GetUserStoreForApplication();
 
@@ -24,9 +24,7 @@ namespace DalvoNo.Mobile.WP7.FollwIt.Framework
                                                                  FileMode.Create,
                                                                  FileAccess.Write,
                                                                  isoStore);
-            Stream writeStream = new StreamWriter(stream).BaseStream;
-            writeStream.Write(encryptedPasswordData, 0, encryptedPasswordData.Length);
-            writeStream.Close();
+            stream.Write(encryptedData, 0, encryptedData.Length);
             stream.Close();
         }
 
@@ -41,12 +39,10 @@ namespace DalvoNo.Mobile.WP7.FollwIt.Framework
                                                          FileMode.Open,
                                                          FileAccess.Read,
                                                          isoStore);
-                Stream readStream = new StreamReader(stream).BaseStream;
-                retBuff = new byte[readStream.Length];
+                retBuff = new byte[stream.Length];
 
-                readStream.Read(retBuff, 0, retBuff.Length);
+                stream.Read(retBuff, 0, retBuff.Length);
 
-                readStream.Close();
                 stream.Close();
             }
 
